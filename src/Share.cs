@@ -47,9 +47,17 @@ namespace SpareLib.WindowsSharing
                 foreach (FileSystemAccessRule rule in ruleCollection)
                 {
                     // Rules arrive as account names, so each is translated to a SID before the
-                    // well-known identity checks.
-                    SecurityIdentifier sid =
-                      (SecurityIdentifier)rule.IdentityReference.Translate(typeof(SecurityIdentifier));
+                    // well-known identity checks. An account that cannot be translated back, such as
+                    // an app-package account, is none of those identities and is skipped.
+                    SecurityIdentifier sid;
+                    try
+                    {
+                        sid = (SecurityIdentifier)rule.IdentityReference.Translate(typeof(SecurityIdentifier));
+                    }
+                    catch (IdentityNotMappedException)
+                    {
+                        continue;
+                    }
 
                     //Is the security identity world (everyone), guest, or guest domain?
                     if (sid.IsWellKnown(WellKnownSidType.WorldSid) ||
@@ -57,11 +65,10 @@ namespace SpareLib.WindowsSharing
                         sid.IsWellKnown(WellKnownSidType.AccountGuestSid) ||
                         sid.IsWellKnown(WellKnownSidType.AccountDomainGuestsSid))
                     {
-                        // Any rule for these identities marks the share as shared, whether it
-                        // allows or denies.
-                        properlyShared = true;
+                        // Only a rule that allows these identities marks the share as shared.
                         if (rule.AccessControlType == AccessControlType.Allow)
                         {
+                            properlyShared = true;
                             // ListDirectory and ReadData share the same bit value, so this tests
                             // that single read bit.
                             if ((rule.FileSystemRights & FileSystemRights.ListDirectory &

@@ -24,10 +24,11 @@ namespace SpareLib.WindowsSharing
             Share[] retValue = null;
             ManagementPath managementPath = new ManagementPath("Win32_Share");
             ManagementClass shareClass = new ManagementClass(managementPath);
+            ManagementObjectCollection shareInstances = shareClass.GetInstances();
             Hashtable shareHash = new Hashtable();
 
             foreach (ManagementObject share in
-                     shareClass.GetInstances())
+                     shareInstances)
             {
                 Share newShare =
                   new Share();
@@ -52,7 +53,10 @@ namespace SpareLib.WindowsSharing
                         shareHash.Add(shareHash.Count, newShare);
                     }
                 }
+                share.Dispose();
             }
+            shareInstances.Dispose();
+            shareClass.Dispose();
             retValue = new Share[shareHash.Count];
             shareHash.Values.CopyTo(retValue, 0);
             return retValue;
@@ -67,9 +71,10 @@ namespace SpareLib.WindowsSharing
         {
             ManagementPath managementPath = new ManagementPath("Win32_Share");
             ManagementClass shareClass = new ManagementClass(managementPath);
+            ManagementObjectCollection shareInstances = shareClass.GetInstances();
 
             foreach (ManagementObject share in
-                     shareClass.GetInstances())
+                     shareInstances)
             {
                 // Both the path and the name must match exactly, with case-sensitive string
                 // comparison. Every matching share is deleted, and if none matches nothing
@@ -78,7 +83,10 @@ namespace SpareLib.WindowsSharing
                 {
                     share.Delete();
                 }
+                share.Dispose();
             }
+            shareInstances.Dispose();
+            shareClass.Dispose();
         }
 
         /// <summary>
@@ -127,7 +135,9 @@ namespace SpareLib.WindowsSharing
 
                     // The Create return code is not read. Success is judged only by scanning the
                     // current shares below.
-                    shareClass.InvokeMethod("Create", createShareParams, null);
+                    shareClass.InvokeMethod("Create", createShareParams, null).Dispose();
+                    createShareParams.Dispose();
+                    shareClass.Dispose();
 
                     //Confirm that the share was successfully created. If not, we will recreate it.
                     Share[] currentShares = getAllShares(false);

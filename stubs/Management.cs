@@ -1,7 +1,9 @@
 // A stand-in for WMI's Win32_Share provider, which does not run off Windows. It keeps one table of
 // shares in memory for the life of the process, and holds only the members that the library calls.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 
 namespace System.Management
@@ -21,9 +23,9 @@ namespace System.Management
     }
 
     /// <summary>
-    /// Named properties, whose names are not case-sensitive as in WMI
+    /// Named properties, whose names are not case-sensitive as in WMI; a component, so it can be disposed
     /// </summary>
-    public class ManagementBaseObject
+    public class ManagementBaseObject : Component
     {
         private Dictionary<string, object> properties =
           new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
@@ -72,9 +74,9 @@ namespace System.Management
         /// Gets a snapshot of the current shares, so that a caller may delete while it enumerates
         /// </summary>
         /// <returns>The shares</returns>
-        public ManagementObject[] GetInstances()
+        public ManagementObjectCollection GetInstances()
         {
-            return shares.ToArray();
+            return new ManagementObjectCollection(shares.ToArray());
         }
 
         /// <summary>
@@ -124,6 +126,28 @@ namespace System.Management
             ManagementBaseObject outParameters = new ManagementBaseObject();
             outParameters["ReturnValue"] = returnValue;
             return outParameters;
+        }
+    }
+
+    /// <summary>
+    /// The instances that GetInstances found; a component, so it can be disposed
+    /// </summary>
+    public class ManagementObjectCollection : Component, IEnumerable
+    {
+        private ManagementObject[] instances;
+
+        internal ManagementObjectCollection(ManagementObject[] instances)
+        {
+            this.instances = instances;
+        }
+
+        /// <summary>
+        /// Gets an enumerator over the instances
+        /// </summary>
+        /// <returns>The enumerator</returns>
+        public IEnumerator GetEnumerator()
+        {
+            return instances.GetEnumerator();
         }
     }
 

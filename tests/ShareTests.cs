@@ -14,7 +14,7 @@ namespace SpareLib.WindowsSharing.Tests
         [InlineData(WellKnownSidType.WorldSid, AccessControlType.Allow, FileSystemRights.ReadAndExecute,
             InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, true, true)]
         [InlineData(WellKnownSidType.WorldSid, AccessControlType.Deny, FileSystemRights.ReadAndExecute,
-            InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, true, false)]
+            InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit, false, false)]
         [InlineData(WellKnownSidType.BuiltinGuestsSid, AccessControlType.Allow, FileSystemRights.Read,
             InheritanceFlags.ObjectInherit, true, false)]
         [InlineData(WellKnownSidType.WorldSid, AccessControlType.Allow, FileSystemRights.Write,
@@ -33,6 +33,24 @@ namespace SpareLib.WindowsSharing.Tests
 
             Assert.Equal(shared, share.isProperlyShared());
             Assert.Equal(authorized, share.isProperlyAuthorized());
+        }
+
+        [Fact]
+        public void RuleCollectionSkipsAccountsThatCannotBeTranslatedBack()
+        {
+            InheritanceFlags inheritance = InheritanceFlags.ContainerInherit | InheritanceFlags.ObjectInherit;
+            NTAccount appPackages = new NTAccount(@"APPLICATION PACKAGE AUTHORITY\ALL APPLICATION PACKAGES");
+            AuthorizationRuleCollection rules = new AuthorizationRuleCollection();
+            rules.AddRule(new FileSystemAccessRule(appPackages, FileSystemRights.ReadAndExecute, inheritance,
+                PropagationFlags.None, AccessControlType.Allow));
+            rules.AddRule(new FileSystemAccessRule(new NTAccount("Everyone"), FileSystemRights.ReadAndExecute,
+                inheritance, PropagationFlags.None, AccessControlType.Allow));
+
+            Share share = new Share();
+            share.RuleCollection = rules;
+
+            Assert.True(share.isProperlyShared());
+            Assert.True(share.isProperlyAuthorized());
         }
     }
 }
