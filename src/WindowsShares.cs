@@ -43,11 +43,11 @@ namespace SpareLib.WindowsSharing
                         // Only the access section is read; owner and audit data are not needed for
                         // the rule checks.
                         DirectorySecurity directorySecurity =
-                          (DirectorySecurity)Directory.GetAccessControl(newShare.LocalPath, AccessControlSections.Access);
+                          Directory.GetAccessControl(newShare.LocalPath, AccessControlSections.Access);
 
                         // Takes both explicit and inherited rules, named as accounts.
                         // Share.RuleCollection turns these into SIDs to compute its flags.
-                        newShare.RuleCollection = directorySecurity.GetAccessRules(true, true, typeof(System.Security.Principal.NTAccount));
+                        newShare.RuleCollection = directorySecurity.GetAccessRules(true, true, typeof(NTAccount));
                         // Keys run 0, 1, 2… in insertion order, so Add never meets a duplicate
                         // key.
                         shareHash.Add(shareHash.Count, newShare);
