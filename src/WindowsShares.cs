@@ -199,18 +199,18 @@ namespace SpareLib.WindowsSharing
 
             if (shareDirectory.Exists)
             {
-                DirectorySecurity file_security = shareDirectory.GetAccessControl();
+                DirectorySecurity directorySecurity = shareDirectory.GetAccessControl();
 
                 // Turns inheritance from the parent back on. The second argument is ignored when
                 // the first is false.
-                file_security.SetAccessRuleProtection(false, false);
+                directorySecurity.SetAccessRuleProtection(false, false);
                 SecurityIdentifier worldIdentity = new SecurityIdentifier(WellKnownSidType.WorldSid, null);
 
                 // Everyone gets read and execute, passed down to files and subfolders. Existing
                 // rules are kept.
-                file_security.AddAccessRule(new FileSystemAccessRule(worldIdentity, FileSystemRights.ReadAndExecute, InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow));
+                directorySecurity.AddAccessRule(new FileSystemAccessRule(worldIdentity, FileSystemRights.ReadAndExecute, InheritanceFlags.ObjectInherit | InheritanceFlags.ContainerInherit, PropagationFlags.None, AccessControlType.Allow));
 
-                shareDirectory.SetAccessControl(file_security);
+                shareDirectory.SetAccessControl(directorySecurity);
             }
         }
     }
