@@ -21,7 +21,6 @@ namespace SpareLib.WindowsSharing
             // Builds the result from every Win32_Share instance, keeping only shares whose folder
             // exists on disk. Without includeHiddenShares, names ending in "$" (hidden
             // administrative shares) are left out.
-            Share[] retValue = null;
             ManagementPath managementPath = new ManagementPath("Win32_Share");
             ManagementClass shareClass = new ManagementClass(managementPath);
             ManagementObjectCollection shareInstances = shareClass.GetInstances();
@@ -57,7 +56,7 @@ namespace SpareLib.WindowsSharing
             }
             shareInstances.Dispose();
             shareClass.Dispose();
-            retValue = new Share[shareHash.Count];
+            Share[] retValue = new Share[shareHash.Count];
             shareHash.Values.CopyTo(retValue, 0);
             return retValue;
         }
